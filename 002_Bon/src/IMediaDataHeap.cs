@@ -1,0 +1,10 @@
+using System.Runtime.InteropServices;
+
+namespace Bon
+{
+	[StructLayout(LayoutKind.Sequential, Size = 8)]
+	internal struct IMediaDataHeap
+	{
+		private long reserved_;
+	}
+}
