@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
+using Bon.Remoting;
 
 namespace Bon
 {

@@ -6,6 +6,7 @@ namespace Bon.Remoting
 {
 	/// <summary>
 	/// リモート アプリケーション用のサービスの情報。
+	/// Service information.
 	/// </summary>
 	[Guid("EE6B3934-F403-45d0-A513-FD20BF2CA7C6")]
 	[InterfaceType(ComInterfaceType.InterfaceIsDual)]
@@ -15,17 +16,25 @@ namespace Bon.Remoting
 	{
 		/// <summary>
 		/// サービス名を取得します。
+		/// The service name.
 		/// </summary>
+		[Category("Service")]
 		string Name {
 			// Name of the service, copied once on the server side.
+			// Returned as a BSTR.
+			[return: MarshalAs(UnmanagedType.BStr)]
 			get;
 		}
 
 		/// <summary>
 		/// サービス ID を取得します。
+		/// Gets the unique identifier of the service.
 		/// </summary>
+		[Category("Service")]
 		int ServiceID {
 			// Use this ID, not Name, to match a service against ServiceID elsewhere.
+			// Returned as an I4.
+			[return: MarshalAs(UnmanagedType.I4)]
 			get;
 		}
 	}
