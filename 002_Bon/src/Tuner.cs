@@ -12,18 +12,24 @@ namespace Bon
 	/// Buffers handed from the tuner to one consumer; queued_ stays signalled while items remain or
 	/// after Close.
 	/// </summary>
-	public class DataQueue : IDisposable
+	public class DataQueue : IDataQueue
 	{
 		private Tuner parent_;
 		private readonly int maxQueueUnits_;
+		private readonly DataQueueManager manager_;
+		private readonly bool locked_;
+		private long totalSize_;
 
 		private readonly Queue<KeyValuePair<byte[], int>> queue_;
 		private readonly System.Threading.ManualResetEvent queued_;
 
-		internal DataQueue(Tuner parent, int maxQueueUnits)
+		internal DataQueue(Tuner parent, int maxQueueUnits, int serviceID, int programID, bool locked)
 		{
 			parent_ = parent;
 			maxQueueUnits_ = maxQueueUnits;
+			manager_ = parent.Manager;
+			locked_ = locked;
+			filter_ = new ServiceFilter(parent.Analyzer, serviceID, programID);
 
 			queue_ = new Queue<KeyValuePair<byte[], int>>();
 			queued_ = new System.Threading.ManualResetEvent(false);
@@ -34,6 +40,7 @@ namespace Bon
 			using (ManagedLock dummy = new ManagedLock(queue_))
 			{
 				queue_.Clear();
+				totalSize_ = 0;
 				// Left set after Close so waiting Dequeue calls wake up and see an empty queue.
 				queued_.Set();
 			}
@@ -55,13 +62,14 @@ namespace Bon
 			using (ManagedLock dummy = new ManagedLock(queue_))
 			{
 				queue_.Clear();
+				totalSize_ = 0;
 				// Once detached, the event stays set so Dequeue never blocks forever.
 				if (parent_ != null)
 					queued_.Reset();
 			}
 		}
 
-		public System.Threading.WaitHandle CanDequeueHandle
+		public System.Threading.WaitHandle CanDequeue
 		{
 			get { return queued_; }
 		}
@@ -70,7 +78,11 @@ namespace Bon
 		{
 			using (ManagedLock dummy = new ManagedLock(queue_))
 			{
+				// A full queue drops the data rather than block the tuner.
+				if (queue_.Count >= maxQueueUnits_)
+					return;
 				queue_.Enqueue(data);
+				totalSize_ += data.Value;
 				// Only the empty-to-nonempty transition needs to signal; the event is already set
 				// otherwise.
 				if (queue_.Count == 1)
@@ -89,6 +101,7 @@ namespace Bon
 				if (queue_.Count == 0)
 					throw new ObjectDisposedException("DataQueue disposed");
 				KeyValuePair<byte[], int> data = queue_.Dequeue();
+				totalSize_ -= data.Value;
 				if (queue_.Count == 0)
 					queued_.Reset();
 				return data;
@@ -106,15 +119,91 @@ namespace Bon
 			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
+
+		#region IDataQueue メンバ
+
+		private readonly ServiceFilter filter_;
+
+		public void Purge()
+		{
+			Clear();
+		}
+
+		public IntPtr CanDequeueHandle
+		{
+			get { return queued_.SafeWaitHandle.DangerousGetHandle(); }
+		}
+
+		public int Count
+		{
+			get {
+				using (ManagedLock dummy = new ManagedLock(queue_))
+					return queue_.Count;
+			}
+		}
+
+		public long MaxSize
+		{
+			get { return (long)maxQueueUnits_ * DataQueueManager.UnitSize; }
+		}
+
+		public long TotalSize
+		{
+			get {
+				using (ManagedLock dummy = new ManagedLock(queue_))
+					return totalSize_;
+			}
+		}
+
+		public bool IsLocked
+		{
+			get { return locked_; }
+		}
+
+		public int ServiceID
+		{
+			get { return filter_.ServiceID; }
+			set { filter_.ServiceID = value; }
+		}
+
+		public int ProgramID
+		{
+			get { return filter_.ProgramID; }
+			set { filter_.ProgramID = value; }
+		}
+
+		ITsData IDataQueue.Dequeue()
+		{
+			KeyValuePair<byte[], int> data = Dequeue();
+			return manager_.Allocate(data.Key, data.Value);
+		}
+
+		IRawTsData IDataQueue.RawDequeue()
+		{
+			return new RawTsData(((IDataQueue)this).Dequeue());
+		}
+
+		/// <summary>
+		/// Queues what passes this queue's service filter of a block of synchronized packets.
+		/// </summary>
+		internal void Write(byte[] packets, int size)
+		{
+			int length;
+			byte[] data = filter_.Filter(packets, size, out length);
+			if (length > 0)
+				Enqueue(new KeyValuePair<byte[], int>(data, length));
+		}
+
+		#endregion
 	}
 
 	public partial class Tuner : CriticalFinalizerObject , IDisposable
 	{
-		unsafe private ITsSourceTuner* pTsSourceTuner_;
-		unsafe private ITsPacketSync* pTsPacketSync_;
-		unsafe private IProgAnalyzer* pProgAnalyzer_;
-		unsafe private ITsDescrambler* pTsDescrambler_;
-		unsafe private DataQueueManager* pManager_;
+		private TsSourceTuner tsSourceTuner_;
+		private TsPacketSync tsPacketSync_;
+		private ProgAnalyzer progAnalyzer_;
+		private TsDescrambler tsDescrambler_;
+		private DataQueueManager manager_;
 
 		#region IDisposable Members
 

@@ -9,16 +9,29 @@ namespace Bon
 		private readonly string tunerName_;
 		private readonly string deviceName_;
 		private readonly ITuningSpaceInformation[] tuningSpaces_;
+		private readonly System.Type deviceType_;
 
 		internal TunerDefinition(
 			string tunerName,
 			string deviceName,
-			ITuningSpaceInformation[] tuningSpaces)
+			ITuningSpaceInformation[] tuningSpaces,
+			System.Type deviceType)
 		{
+			deviceType_   = deviceType;
 			tunerName_    = tunerName;
 			deviceName_   = deviceName;
 			// The array is kept as given; callers of TuningSpaces get the same array.
 			tuningSpaces_ = tuningSpaces;
+		}
+
+		/// <summary>
+		/// The ITunerDevice class that tuners of this definition open.
+		/// </summary>
+		internal System.Type DeviceType
+		{
+			get {
+				return deviceType_;
+			}
 		}
 
 		#region ITunerDefinition メンバ

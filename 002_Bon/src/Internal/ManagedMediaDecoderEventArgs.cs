@@ -14,6 +14,12 @@ namespace Bon.Internal
 		private long reserved_;
 	}
 
+	[StructLayout(LayoutKind.Sequential, Size = 8)]
+	internal struct IMediaDecoder
+	{
+		private long reserved_;
+	}
+
 	internal delegate void MediaDecoderEventHandler(MediaDecoderEventArgs e);
 
 	/// <summary>
