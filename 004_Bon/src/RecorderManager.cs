@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Lifetime;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Security.Permissions;
@@ -38,6 +39,9 @@ namespace Bon
       formatter_.AssemblyFormat = FormatterAssemblyStyle.Simple;
       formatter_.FilterLevel = TypeFilterLevel.Full;
       formatter_.TypeFormat = FormatterTypeStyle.TypesWhenNeeded;
+      SurrogateSelector surrogates = new SurrogateSelector();
+      surrogates.AddSurrogate(typeof(DateTime), new StreamingContext(StreamingContextStates.All), new DateTimeSurrogate());
+      formatter_.SurrogateSelector = surrogates;
       timer_ = new Timer(new TimerCallback(TimerEntry));
       Load();
     }
@@ -101,7 +105,7 @@ namespace Bon
             RecordingStates status = pair.RecordingStatus;
             programs_.Add(program.RegisteredID, program);
             programStates_.Add(program.RegisteredID, status);
-            if (status == RecordingStates.Reserved)
+            if (status == RecordingStates.Waiting)
             {
               AddQueue(program);
             }
@@ -110,6 +114,24 @@ namespace Bon
       }
       catch
       {
+      }
+    }
+
+    /// <summary>
+    /// Mono's SOAP formatter reads a DateTime field as a value and then asks for ISerializable data
+    /// that it never read; this surrogate keeps the value.
+    /// </summary>
+    private sealed class DateTimeSurrogate : ISerializationSurrogate
+    {
+      public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+      {
+        info.AddValue("ticks", ((DateTime)obj).Ticks);
+        info.AddValue("kind", (int)((DateTime)obj).Kind);
+      }
+
+      public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+      {
+        return info == null ? obj : new DateTime(info.GetInt64("ticks"), (DateTimeKind)info.GetInt32("kind"));
       }
     }
 
@@ -241,17 +263,17 @@ namespace Bon
       RecordingStates status = programStates_[program.RegisteredID];
       switch (status)
       {
-        case RecordingStates.Reserved:
-        case RecordingStates.Finished:
-        case RecordingStates.Stopped:
-        case RecordingStates.Aborted:
+        case RecordingStates.Waiting:
+        case RecordingStates.RecordingFnished:
+        case RecordingStates.RecordingStoppedForManual:
+        case RecordingStates.RecordingAborted:
           if (isManual)
           {
-            programStates_[program.RegisteredID] = RecordingStates.Manually;
+            programStates_[program.RegisteredID] = RecordingStates.RecordingForManualStart;
           }
           else
           {
-            programStates_[program.RegisteredID] = RecordingStates.Recording;
+            programStates_[program.RegisteredID] = RecordingStates.RecordingForRegisterdProgram;
           }
 
           RemoveQueue(program);
@@ -435,7 +457,7 @@ namespace Bon
       lock (this)
       {
         programs_.Add(program.RegisteredID, program);
-        programStates_.Add(program.RegisteredID, RecordingStates.Reserved);
+        programStates_.Add(program.RegisteredID, RecordingStates.Waiting);
         AddQueue(program);
 
         WriteLog(program, "Program registered");
@@ -465,7 +487,7 @@ namespace Bon
       lock (this)
       {
         programs_.Add(program.RegisteredID, program);
-        programStates_.Add(program.RegisteredID, RecordingStates.Reserved);
+        programStates_.Add(program.RegisteredID, RecordingStates.Waiting);
         AddQueue(program);
 
         WriteLog(program, "Program registered and start recording");
@@ -480,7 +502,7 @@ namespace Bon
     {
       lock (this)
       {
-        RecordingStates state = RecordingStates.Reserved;
+        RecordingStates state = RecordingStates.Waiting;
         if (!programStates_.TryGetValue(registeredID, out state))
         {
           throw new ArgumentException("Program not registered.");
@@ -521,23 +543,23 @@ namespace Bon
           RecordingStates previousStatus = programStates_[program.RegisteredID];
           switch (previousStatus)
           {
-            case RecordingStates.Reserved:
+            case RecordingStates.Waiting:
               RemoveQueue(program);
               program.StartTime = startTime;
               program.EndTime = endTime;
               AddQueue(program);
               break;
-            case RecordingStates.Manually:
-            case RecordingStates.Recording:
+            case RecordingStates.RecordingForManualStart:
+            case RecordingStates.RecordingForRegisterdProgram:
               program.StartTime = startTime;
               program.EndTime = endTime;
               break;
-            case RecordingStates.Aborted:
-            case RecordingStates.Finished:
-            case RecordingStates.Stopped:
+            case RecordingStates.RecordingAborted:
+            case RecordingStates.RecordingFnished:
+            case RecordingStates.RecordingStoppedForManual:
               program.StartTime = startTime;
               program.EndTime = endTime;
-              programStates_[program.RegisteredID] = RecordingStates.Reserved;
+              programStates_[program.RegisteredID] = RecordingStates.Waiting;
               AddQueue(program);
 
               DateTime now = DateTime.Now;
@@ -625,7 +647,7 @@ namespace Bon
     {
       lock (this)
       {
-        return new List<RegisteredProgram>(programs_.Values).ToArray().GetEnumerator();
+        return new RemoteEnumerator(new List<RegisteredProgram>(programs_.Values).ToArray().GetEnumerator());
       }
     }
 
@@ -645,10 +667,10 @@ namespace Bon
               RegisteredProgram program = programs[0];
               programs.RemoveAt(0);
 
-              RecordingStates status = RecordingStates.Reserved;
+              RecordingStates status = RecordingStates.Waiting;
               if (programStates_.TryGetValue(program.RegisteredID, out status))
               {
-                if (status == RecordingStates.Reserved)
+                if (status == RecordingStates.Waiting)
                 {
                   StartRecord(program, false);
                 }
@@ -815,11 +837,11 @@ namespace Bon
             {
               if (isTimedout)
               {
-                programStates_[program.RegisteredID] = RecordingStates.Finished;
+                programStates_[program.RegisteredID] = RecordingStates.RecordingFnished;
               }
               else
               {
-                programStates_[program.RegisteredID] = RecordingStates.Stopped;
+                programStates_[program.RegisteredID] = RecordingStates.RecordingStoppedForManual;
               }
             }
           }
@@ -831,7 +853,7 @@ namespace Bon
         {
           if (programStates_.ContainsKey(program.RegisteredID))
           {
-            programStates_[program.RegisteredID] = RecordingStates.Aborted;
+            programStates_[program.RegisteredID] = RecordingStates.RecordingAborted;
           }
 
           program.AbortedException = ex;

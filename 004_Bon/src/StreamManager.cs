@@ -12,7 +12,6 @@ using System.Runtime.Remoting.Channels.Http;
 using System.Text;
 using System.Threading;
 
-using Bon.InteropServices;
 using Bon.Remoting;
 
 namespace Bon
@@ -129,6 +128,10 @@ namespace Bon
       #region Init Remote Channel
       SoapServerFormatterSinkProvider provider = new SoapServerFormatterSinkProvider();
       provider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
+      // Mono's SOAP formatter cannot read a DateTime inside a call, so the channel takes the binary format too.
+      BinaryServerFormatterSinkProvider binaryProvider = new BinaryServerFormatterSinkProvider();
+      binaryProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
+      provider.Next = binaryProvider;
       Hashtable properties = new Hashtable();
       properties["port"] = remotePort.ToString();
       properties["includeVersions"] = true;

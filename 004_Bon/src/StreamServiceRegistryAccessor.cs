@@ -30,9 +30,11 @@ namespace Bon
 		{
 			writable_ = writable;
 			cultureInfo_ = cultureInfo;
-			// OpenSubKey returns null when the key is absent, so every property that reads key_
-			// then throws; opening read-only makes every setter throw as well.
+			// OpenSubKey returns null when the key is absent, so for a read-only accessor every
+			// property that reads key_ then throws; opening read-only makes every setter throw as well.
 			key_ = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\BonSDK\" + StreamService.ServiceName, writable_);
+			if (key_ == null && writable_)
+				key_ = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\BonSDK\" + StreamService.ServiceName);
 		}
 		
 		~StreamServiceRegistryAccessor()
@@ -57,9 +59,9 @@ namespace Bon
 		public bool AutoStart {
 			get {
 				using (var serviceKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + StreamService.ServiceName, false)) {
-					// Start value 2 is automatic and 3 is manual; a missing value reads as manual,
-					// so AutoStart shows false.
-					var start = Convert.ToInt32(serviceKey.GetValue(@"Start", 3), CultureInfo.InvariantCulture);
+					// Start value 2 is automatic and 3 is manual; a missing value, or a service that
+					// is not installed, reads as manual, so AutoStart shows false.
+					var start = Convert.ToInt32(serviceKey?.GetValue(@"Start", 3) ?? 3, CultureInfo.InvariantCulture);
 					return start == 2;
 				}
 			}
