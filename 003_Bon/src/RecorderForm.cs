@@ -302,23 +302,23 @@ namespace Bon
 							item.Text = "Waiting";
 							item.ImageIndex = 0;
 							break;
-						case RecordingStates.ManualStart:
+						case RecordingStates.RecordingForManualStart:
 							item.Text = "ManualStart";
 							item.ImageIndex = 1;
 							break;
-						case RecordingStates.Start:
+						case RecordingStates.RecordingForRegisterdProgram:
 							item.Text = "Start";
 							item.ImageIndex = 1;
 							break;
-						case RecordingStates.Stopped:
+						case RecordingStates.RecordingStoppedForManual:
 							item.Text = "Stopped";
 							item.ImageIndex = 2;
 							break;
-						case RecordingStates.Finished:
+						case RecordingStates.RecordingFnished:
 							item.Text = "Finished";
 							item.ImageIndex = 3;
 							break;
-						case RecordingStates.Abort:
+						case RecordingStates.RecordingAborted:
 							item.Text = "Aborted";
 							item.ImageIndex = 4;
 							break;
@@ -413,23 +413,23 @@ namespace Bon
 						manualStartToolStripMenuItem.Enabled = true;
 						manualStopToolStripMenuItem.Enabled = false;
 						break;
-					case RecordingStates.ManualStart:
+					case RecordingStates.RecordingForManualStart:
 						manualStartToolStripMenuItem.Enabled = false;
 						manualStopToolStripMenuItem.Enabled = true;
 						break;
-					case RecordingStates.Start:
+					case RecordingStates.RecordingForRegisterdProgram:
 						manualStartToolStripMenuItem.Enabled = false;
 						manualStopToolStripMenuItem.Enabled = true;
 						break;
-					case RecordingStates.Stopped:
+					case RecordingStates.RecordingStoppedForManual:
 						manualStartToolStripMenuItem.Enabled = true;
 						manualStopToolStripMenuItem.Enabled = false;
 						break;
-					case RecordingStates.Finished:
+					case RecordingStates.RecordingFnished:
 						manualStartToolStripMenuItem.Enabled = true;
 						manualStopToolStripMenuItem.Enabled = false;
 						break;
-					case RecordingStates.Abort:
+					case RecordingStates.RecordingAborted:
 						manualStartToolStripMenuItem.Enabled = true;
 						manualStopToolStripMenuItem.Enabled = false;
 						break;
