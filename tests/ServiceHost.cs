@@ -28,7 +28,7 @@ namespace Bon.Tests
 			TunerFactory.SetTraceCallback((type, message) => Logger.Write(type, message));
 		}
 
-		public ServiceHost(string folder = null)
+		public ServiceHost(string folder = null, bool enableRecorder = true)
 		{
 			if (folder != null) Folder = folder;
 			Directory.CreateDirectory(Path.Combine(Folder, "wwwroot"));
@@ -36,6 +36,7 @@ namespace Bon.Tests
 			File.WriteAllText(Path.Combine(Folder, "wwwroot", "hello.txt"), "Hello");
 			using (var registry = new StreamServiceRegistryAccessor(true, CultureInfo.InvariantCulture)) {
 				registry.EnableAutoFirewallManagement = false;
+				registry.EnableRecorder = enableRecorder;
 				registry.StreamPort = StreamPort;
 				registry.RemotePort = RemotePort;
 				registry.RemoteBasePath = RemoteBasePath;

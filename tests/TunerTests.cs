@@ -123,6 +123,22 @@ namespace Bon.Tests
 			}
 		}
 
+		[Fact]
+		public void FullQueueDropsDataWithoutBlockingTheTuner()
+		{
+			using (new TsFolder(("Files", "Alpha", TsFolder.Stream(64))))
+			using (ITuner tuner = CreateTuner(out _))
+			using (IDataQueue full = tuner.CreateQueue(0, -1, 1, false)) {
+				tuner.SetChannel(0, 0, 0);
+				Thread.Sleep(300);
+				using (IDataQueue other = tuner.CreateQueue(0, -1, 1024 * 1024, false)) {
+					Assert.Equal(1, full.Count);
+					Assert.True(full.TotalSize <= full.MaxSize);
+					Assert.True(TsFolder.Read(other, 188 * 1000).Length >= 188 * 1000);
+				}
+			}
+		}
+
 		private sealed class SyncEvents : IPacketSyncEvent
 		{
 			public int Sync, Format, Transport, Continuity;

@@ -13,6 +13,7 @@ namespace Bon
 	/// </summary>
 	internal sealed class RegistryDictionary : IDictionary<string, string>, IDictionary, IList, IDisposable
 	{
+		private static readonly bool isMono_ = Type.GetType("Mono.Runtime") != null;
 		private RegistryKey key_;
 		private readonly bool writable_;
 		private readonly CultureInfo cultureInfo_;
@@ -49,7 +50,16 @@ namespace Bon
 		{
 			if (key_ != null)
 			{
-				key_.Close();
+				// Mono shares one handle among the RegistryKey objects of a key, so closing this one
+				// would close the key under every other dictionary over it; there it is only flushed.
+				if (isMono_)
+				{
+					key_.Flush();
+				}
+				else
+				{
+					key_.Close();
+				}
 				key_ = null;
 				// Suppressed only when a key was actually closed; a repeated Dispose does nothing.
 				GC.SuppressFinalize(this);
