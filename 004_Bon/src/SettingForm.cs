@@ -156,6 +156,9 @@ namespace Bon
 		private void UpdateEventLog()
 		{
 			List<ListViewItem> items = new List<ListViewItem>();
+			// Under Mono's local event log the Application log exists only after a first entry.
+			if (!EventLog.Exists("Application"))
+				return;
 			using (EventLog log = new EventLog("Application")) {
 				foreach (EventLogEntry entry in log.Entries) {
 					if (entry.Source != StreamService.ServiceName)
