@@ -108,14 +108,14 @@ namespace Bon.Internal
 		}
 
 		/// <summary>
-		/// The service that a service ID of -1 stands for: the first of the PAT, 0 before a PAT.
+		/// The service that a service ID of -1 stands for: the first of the PAT, still -1 before it.
 		/// </summary>
 		internal int Resolve(int serviceID)
 		{
 			lock (this) {
 				if (serviceID != -1)
 					return serviceID;
-				return services_.Count > 0 ? services_[0].ServiceID : 0;
+				return services_.Count > 0 ? services_[0].ServiceID : -1;
 			}
 		}
 

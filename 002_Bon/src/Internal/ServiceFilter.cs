@@ -51,6 +51,8 @@ namespace Bon.Internal
 		{
 			length = 0;
 			int serviceID = analyzer_.Resolve(serviceID_);
+			if (serviceID < 0)
+				return null;
 			if (!started_) {
 				if (!analyzer_.IsPresentEvent(serviceID, programID_))
 					return null;
