@@ -14,7 +14,7 @@ namespace Bon.Internal
 		private const int PatPid = 0x0000, NitPid = 0x0010, SdtPid = 0x0011, EitPid = 0x0012, TotPid = 0x0014;
 
 		/// <summary>
-		/// One service of the PAT with what its PMT, the SDT and the EIT tell of it.
+		/// One service of the PAT with what its PMT and the EIT tell of it.
 		/// </summary>
 		private sealed class Service
 		{
@@ -23,8 +23,10 @@ namespace Bon.Internal
 			internal int PcrPid = -1;
 			internal int VideoPid = -1;
 			internal int AudioPid = -1;
-			internal HashSet<int> Pids = new HashSet<int>();
-			internal string Name = string.Empty;
+			/// <summary>
+			/// PMT, PCR, elementary stream and ECM PIDs; replaced whole, never changed in place.
+			/// </summary>
+			internal HashSet<int> Pids;
 			internal EpgData Present;
 			internal int EitVersion = -1;
 		}
@@ -101,7 +103,8 @@ namespace Bon.Internal
 				IProgramInformation[] programs = new IProgramInformation[services_.Count];
 				for (int i = 0; i < programs.Length; ++i) {
 					Service s = services_[i];
-					programs[i] = new ProgramInformation(s.ServiceID, s.VideoPid, s.AudioPid, s.PcrPid, s.Name, s.Present);
+					ServiceInformation info = sdtServices_.Find(service => service.ServiceID == s.ServiceID);
+					programs[i] = new ProgramInformation(s.ServiceID, s.VideoPid, s.AudioPid, s.PcrPid, info == null ? string.Empty : info.Name, s.Present);
 				}
 				return programs;
 			}
@@ -126,11 +129,7 @@ namespace Bon.Internal
 		{
 			lock (this) {
 				Service s = Find(serviceID);
-				if (s == null)
-					return null;
-				HashSet<int> pids = new HashSet<int>(s.Pids);
-				pids.Add(s.PmtPid);
-				return pids;
+				return s == null ? null : s.Pids;
 			}
 		}
 
@@ -201,7 +200,7 @@ namespace Bon.Internal
 		{
 			lock (this) {
 				for (int pos = 0; pos + TsPacketSync.PacketSize <= size; pos += TsPacketSync.PacketSize) {
-					int pid = ((packets[pos + 1] & 0x1F) << 8) | packets[pos + 2];
+					int pid = TsPacketSync.ReadPid(packets, pos + 1);
 					if ((packets[pos + 1] & 0x80) != 0)
 						continue;
 					if (pid != PatPid && pid != NitPid && pid != SdtPid && pid != EitPid && pid != TotPid && !IsPmtPid(pid))
@@ -308,21 +307,16 @@ namespace Bon.Internal
 			List<Service> services = new List<Service>();
 			for (int i = pos + 8; i + 4 <= end; i += 4) {
 				int number = (d[i] << 8) | d[i + 1];
-				int pmtPid = ((d[i + 2] & 0x1F) << 8) | d[i + 3];
+				int pmtPid = TsPacketSync.ReadPid(d, i + 2);
 				if (number == 0)
 					continue;
 				Service s = Find(number);
 				if (s == null || s.PmtPid != pmtPid)
-					s = new Service { ServiceID = number, PmtPid = pmtPid };
+					s = new Service { ServiceID = number, PmtPid = pmtPid, Pids = new HashSet<int> { pmtPid } };
 				services.Add(s);
 			}
 			services_.Clear();
 			services_.AddRange(services);
-			foreach (ServiceInformation info in sdtServices_) {
-				Service s = Find(info.ServiceID);
-				if (s != null)
-					s.Name = info.Name;
-			}
 		}
 
 		private void ReadPmt(int pid, byte[] d, int pos, int end)
@@ -330,8 +324,8 @@ namespace Bon.Internal
 			Service s = Find((d[pos + 3] << 8) | d[pos + 4]);
 			if (s == null || s.PmtPid != pid)
 				return;
-			HashSet<int> pids = new HashSet<int>();
-			s.PcrPid = ((d[pos + 8] & 0x1F) << 8) | d[pos + 9];
+			HashSet<int> pids = new HashSet<int> { pid };
+			s.PcrPid = TsPacketSync.ReadPid(d, pos + 8);
 			pids.Add(s.PcrPid);
 			int infoLength = ((d[pos + 10] & 0x0F) << 8) | d[pos + 11];
 			AddEcmPids(pids, d, pos + 12, pos + 12 + infoLength);
@@ -339,7 +333,7 @@ namespace Bon.Internal
 			s.AudioPid = -1;
 			for (int i = pos + 12 + infoLength; i + 5 <= end; ) {
 				int type = d[i];
-				int esPid = ((d[i + 1] & 0x1F) << 8) | d[i + 2];
+				int esPid = TsPacketSync.ReadPid(d, i + 1);
 				int esInfoLength = ((d[i + 3] & 0x0F) << 8) | d[i + 4];
 				pids.Add(esPid);
 				AddEcmPids(pids, d, i + 5, Math.Min(end, i + 5 + esInfoLength));
@@ -359,7 +353,7 @@ namespace Bon.Internal
 		{
 			for (int j = start; j + 2 <= end; j += 2 + d[j + 1]) {
 				if (d[j] == 0x09 && d[j + 1] >= 4 && j + 6 <= end)
-					pids.Add(((d[j + 4] & 0x1F) << 8) | d[j + 5]);
+					pids.Add(TsPacketSync.ReadPid(d, j + 4));
 			}
 		}
 
@@ -384,9 +378,6 @@ namespace Bon.Internal
 							sdtServices_[index] = new ServiceInformation(name, serviceID);
 						changed = true;
 					}
-					Service s = Find(serviceID);
-					if (s != null)
-						s.Name = name;
 				}
 				i += 5 + loopLength;
 			}

@@ -66,7 +66,7 @@ namespace Bon.Internal
 			}
 			HashSet<int> pids = analyzer_.GetServicePids(serviceID);
 			for (int pos = 0; pos + TsPacketSync.PacketSize <= size; pos += TsPacketSync.PacketSize) {
-				int pid = ((packets[pos + 1] & 0x1F) << 8) | packets[pos + 2];
+				int pid = TsPacketSync.ReadPid(packets, pos + 1);
 				if (pid == 0) {
 					byte[] pat = ((packets[pos + 1] & 0x40) != 0) ? analyzer_.BuildPat(serviceID, patCounter_) : null;
 					if (pat == null)

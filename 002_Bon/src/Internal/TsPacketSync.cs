@@ -23,6 +23,14 @@ namespace Bon.Internal
 		private int transportErrors_;
 		private int continuityErrors_;
 
+		/// <summary>
+		/// Reads a 13-bit PID, as packet headers and PSI tables carry it, from two bytes.
+		/// </summary>
+		internal static int ReadPid(byte[] data, int index)
+		{
+			return ((data[index] & 0x1F) << 8) | data[index + 1];
+		}
+
 		internal TsPacketSync()
 		{
 			Reset();
@@ -111,7 +119,7 @@ namespace Bon.Internal
 				Raise(sink => sink.OnFormatError(count));
 				return;
 			}
-			int pid = ((packet[pos + 1] & 0x1F) << 8) | packet[pos + 2];
+			int pid = ReadPid(packet, pos + 1);
 			if (pid == 0x1FFF)
 				return;
 			int counter = packet[pos + 3] & 0x0F;
