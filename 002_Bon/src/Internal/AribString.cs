@@ -73,14 +73,15 @@ namespace Bon.Internal
 				if (i + 1 >= end)
 					return end;
 				int c1 = data[i] & 0x7F, c2 = data[i + 1] & 0x7F;
-				int code = set & 0xFF;
-				// Rows 90 to 94 of the kanji set hold the additional symbols.
-				if ((set & Skipped) == 0 && (code == Kanji || code == JisKanji1) && c1 >= 0x21 && c1 < 0x7A)
+				// The two-byte sets that are not skipped are the kanji ones; their rows 90 to 94
+				// hold the additional symbols.
+				if ((set & Skipped) == 0 && c1 >= 0x21 && c1 < 0x7A)
 					text.Append(eucJp_.GetString(new byte[] { (byte)(c1 | 0x80), (byte)(c2 | 0x80) }));
 				return i + 2;
 			}
 			int c = data[i] & 0x7F;
-			switch ((set & Skipped) != 0 ? -1 : set) {
+			// A skipped set carries the Skipped bit, so it matches none of the cases.
+			switch (set) {
 				case Alphanumeric:
 				case ProportionalAlphanumeric:
 					text.Append((char)c);
