@@ -99,11 +99,12 @@ namespace Bon.Tests
 				tuner.Unlock(Guid.NewGuid());
 				Assert.True(tuner.IsLocked);
 				tuner.Unlock(cookie);
-				// An unknown channel keeps the current one.
-				tuner.SetChannel(0, 5, 0);
-				Assert.Equal(0, tuner.Channel);
-				tuner.SetChannel(0, 1, 0);
-				Assert.Equal(1, tuner.Channel);
+				// A channel or tuning space the tuner does not have is refused; a negative one keeps the current one.
+				Assert.Throws<BonException>(() => tuner.SetChannel(0, 5, 0));
+				Assert.Throws<BonException>(() => tuner.SetChannel(1, 0, 0));
+				tuner.SetChannel(-1, 1, 0);
+				tuner.SetChannel(0, -1, 0);
+				Assert.Equal((0, 1), (tuner.TuningSpace, tuner.Channel));
 			}
 		}
 

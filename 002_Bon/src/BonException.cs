@@ -2,6 +2,7 @@ using System;
 
 namespace Bon
 {
+	[Serializable]
 	public class BonException : Exception
 	{
 		/// <summary>
