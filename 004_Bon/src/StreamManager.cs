@@ -94,9 +94,9 @@ namespace Bon
         string format = "StreamBasePath is not start with \"/\": StreamBasePath=\"{0}\"";
         throw new BonException(format, new object[1] { streamBasePath_ });
       }
-      if(!streamBasePath_.StartsWith("/")) {
+      if(!remoteBasePath.StartsWith("/")) {
         string format = "RemoteBasePath is not start with \"/\": RemoteBasePath=\"{0}\"";
-        throw new BonException(format, new object[1] { streamBasePath_ });
+        throw new BonException(format, new object[1] { remoteBasePath });
       }
       { //Init External Addresses
         List<string> externalAddresses = new List<string>();
