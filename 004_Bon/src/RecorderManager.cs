@@ -548,6 +548,7 @@ namespace Bon
               program.StartTime = startTime;
               program.EndTime = endTime;
               AddQueue(program);
+              StartTimer();
               break;
             case RecordingStates.RecordingForManualStart:
             case RecordingStates.RecordingForRegisterdProgram:
@@ -733,7 +734,7 @@ namespace Bon
         using (FileStream file = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
         using (StreamClient client = new StreamClient())
         {
-          int timeout = 30000 + extraTimeSpan_.Milliseconds;
+          int timeout = 30000 + (int)extraTimeSpan_.TotalMilliseconds;
           client.Connect(
               program.TunerStreamUrl,
               program.TuningSpace,
