@@ -217,14 +217,20 @@ namespace Bon
 		}
 
 		/// <summary>
-		/// Offers the present events of the tuner's current stream for the chosen service.
+		/// Offers the present events of the tuner's current stream for the chosen service, when the
+		/// tuner is on the chosen tuning space and channel.
 		/// </summary>
 		private void serviceComboBox_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			this.programComboBox.Items.Clear();
 			this.programComboBox.Items.Add(new Item("(None)", -1));
 			IRemoteTuner tuner = (IRemoteTuner)((Item)this.streamUrlComboBox.SelectedItem).Tag;
+			IRemoteTunerStatus status = tuner.GetTunerStatus();
 			int serviceID = ServiceID;
+			if (status.TuningSpace != TuningSpace || status.Channel != Channel) {
+				Select(this.programComboBox);
+				return;
+			}
 			foreach (IRemoteProgramInformation program in tuner.GetPrograms()) {
 				if ((serviceID == 0 || program.ServiceID == serviceID) && (program.EpgDataStatus & EpgDataStates.EventIDStored) != 0)
 					this.programComboBox.Items.Add(new Item(string.Format("{0} {1:HH:mm} {2}", program.ServiceName, program.StartTime, program.EventTitle), program.ProgramID));
