@@ -105,10 +105,14 @@ namespace Bon.Tests
 		[Fact]
 		public void RecorderFormManagesRecordings()
 		{
-			using (new TsFolder(("Air", "One", Broadcast.Build())))
+			using (new TsFolder(("Air", "One", Broadcast.Build()), ("Air", "Two", TsFolder.Stream(16))))
 			using (var host = new ServiceHost())
 			using (var service = new RemoteStreamService()) {
 				var tag = new StreamServiceTag(service, host.RemoteUrl);
+				foreach (IRemoteTuner tuner in tag.Tuners) {
+					tuner.SetChannel(0, 0, 0);
+					for (int i = 0; i < 100 && !tuner.GetPrograms().Any(p => p.ProgramID == Broadcast.EventID); i++) Thread.Sleep(50);
+				}
 				DateTime now = DateTime.Now;
 				Guid aborted = tag.Recorder.RegisterProgram(new Url(host.StreamUrl("Nothing.ts")), 0, 0, 0, -1, now, now.AddHours(1), "Test", "aborted");
 				tag.Recorder.RegisterProgram(new Url(host.StreamUrl()), 0, 0, 0, -1, now.AddDays(1), now.AddDays(1).AddHours(1), "Test", "later");
@@ -120,12 +124,20 @@ namespace Bon.Tests
 					ListView list = Field<ListView>(form, "listView");
 					Assert.Equal(new[] { ("later", "Waiting", 0), ("aborted", "Aborted", 4) }, list.Items.Cast<ListViewItem>().Select(i => (i.SubItems[5].Text, i.Text, i.ImageIndex)));
 
+					// The dialog offers the tuner's events only for the channel the tuner is on.
+					var programCounts = new int[2];
 					Modal(() => Click(form, "addProgramToolStripButton_Click"), dialog => {
 						if (dialog.GetType().Name != "RegisterProgramForm") return false;
+						ComboBox channels = Field<ComboBox>(dialog, "channelComboBox"), programs = Field<ComboBox>(dialog, "programComboBox");
+						channels.SelectedIndex = 1;
+						programCounts[1] = programs.Items.Count;
+						channels.SelectedIndex = 0;
+						programCounts[0] = programs.Items.Count;
 						Field<TextBox>(dialog, "fileNameTextBox").Text = "added";
 						dialog.DialogResult = DialogResult.OK;
 						return true;
 					});
+					Assert.Equal(new[] { 2, 1 }, programCounts);
 					Assert.Equal(3, list.Items.Count);
 					ListViewItem added = list.Items.Cast<ListViewItem>().Single(i => i.SubItems[5].Text == "added");
 					Assert.Equal("Waiting", added.Text);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -77,6 +78,9 @@ namespace Bon.Tests
 				var file = Get(host.StreamUrl("hello.txt"));
 				Assert.Equal(("text/plain", "Hello"), (file.type, file.body));
 			}
+			using (var registry = new StreamServiceRegistryAccessor(true, CultureInfo.InvariantCulture))
+				registry.RemoteBasePath = "remote";
+			Assert.Throws<BonException>(() => new StreamManager());
 		}
 
 		[Fact]
@@ -96,6 +100,7 @@ namespace Bon.Tests
 				Assert.Equal(new[] { "One", "Two" }, spaces[0].Channels.Select(c => c.Name));
 
 				tuner.SetChannel(0, 0, 0);
+				Assert.Equal("Invalid tuning space: TuningSpace=7", Assert.Throws<BonException>(() => tuner.SetChannel(7, 0, 0)).Message);
 				tuner.SetEmmProcess(true);
 				tuner.SetLnbPower(true);
 				for (int i = 0; i < 100 && tuner.GetPrograms().Length < 2; i++) Thread.Sleep(50);
@@ -126,7 +131,8 @@ namespace Bon.Tests
 				var url = new Url(host.StreamUrl());
 				DateTime now = DateTime.Now;
 
-				Guid scheduled = recorder.RegisterProgram(url, 0, 0, 0x0401, -1, now.AddSeconds(1), now.AddSeconds(3), "Test", "sched{1}");
+				Guid scheduled = recorder.RegisterProgram(url, 0, 0, 0x0401, -1, now.AddDays(1), now.AddDays(1).AddHours(1), "Test", "sched{1}");
+				recorder.ResetTime(scheduled, now.AddSeconds(1), now.AddSeconds(3));
 				Assert.Equal("sched_1_", recorder[scheduled].FileName);
 				Assert.Equal(RecordingStates.RecordingFnished, WaitFor(recorder, scheduled, RecordingStates.RecordingFnished));
 				byte[] recorded = File.ReadAllBytes(Path.Combine(host.Folder, "Storage", "sched_1_.ts"));
