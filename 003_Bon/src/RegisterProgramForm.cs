@@ -227,13 +227,11 @@ namespace Bon
 			IRemoteTuner tuner = (IRemoteTuner)((Item)this.streamUrlComboBox.SelectedItem).Tag;
 			IRemoteTunerStatus status = tuner.GetTunerStatus();
 			int serviceID = ServiceID;
-			if (status.TuningSpace != TuningSpace || status.Channel != Channel) {
-				Select(this.programComboBox);
-				return;
-			}
-			foreach (IRemoteProgramInformation program in tuner.GetPrograms()) {
-				if ((serviceID == 0 || program.ServiceID == serviceID) && (program.EpgDataStatus & EpgDataStates.EventIDStored) != 0)
-					this.programComboBox.Items.Add(new Item(string.Format("{0} {1:HH:mm} {2}", program.ServiceName, program.StartTime, program.EventTitle), program.ProgramID));
+			if (status.TuningSpace == TuningSpace && status.Channel == Channel) {
+				foreach (IRemoteProgramInformation program in tuner.GetPrograms()) {
+					if ((serviceID == 0 || program.ServiceID == serviceID) && (program.EpgDataStatus & EpgDataStates.EventIDStored) != 0)
+						this.programComboBox.Items.Add(new Item(string.Format("{0} {1:HH:mm} {2}", program.ServiceName, program.StartTime, program.EventTitle), program.ProgramID));
+				}
 			}
 			Select(this.programComboBox);
 		}
