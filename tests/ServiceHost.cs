@@ -28,7 +28,7 @@ namespace Bon.Tests
 			TunerFactory.SetTraceCallback((type, message) => Logger.Write(type, message));
 		}
 
-		public ServiceHost(string folder = null, bool enableRecorder = true)
+		public ServiceHost(string folder = null, bool enableRecorder = true, long minimumSpaceRequirements = 1024 * 1024)
 		{
 			if (folder != null) Folder = folder;
 			Directory.CreateDirectory(Path.Combine(Folder, "wwwroot"));
@@ -43,7 +43,7 @@ namespace Bon.Tests
 				registry.LocalWebServerRootPath = Path.Combine(Folder, "wwwroot");
 				registry.DatabasePath = Path.Combine(Folder, "Recorder.db");
 				registry.ExtraTimeSpan = TimeSpan.Zero;
-				registry.MinimumSpaceRequirements = 1024 * 1024;
+				registry.MinimumSpaceRequirements = minimumSpaceRequirements;
 				using (RegistryDictionary storages = registry.StoragePaths) {
 					storages.Clear();
 					storages["Test"] = Path.Combine(Folder, "Storage", "{0}.ts");

@@ -144,6 +144,15 @@ namespace Bon.Tests
 				Thread.Sleep(500);
 				recorder.StopRecord(manual);
 				Assert.Equal(RecordingStates.RecordingStoppedForManual, recorder.GetRecordingStatus(manual));
+				// Stopped in the service's own process before the recording thread has run.
+				var direct = new RecorderManager(Path.Combine(host.Folder, "Direct.db"), new Dictionary<string, string> { ["Test"] = Path.Combine(host.Folder, "Storage", "{0}.ts") }, 1, 188 * 100, TimeSpan.Zero);
+				direct.Start();
+				for (int i = 0; i < 3; i++) {
+					Guid atOnce = direct.StartRecord(url, 0, 0, 0, "Test", "atOnce");
+					direct.StopRecord(atOnce);
+					Assert.Equal(RecordingStates.RecordingStoppedForManual, direct.GetRecordingStatus(atOnce));
+				}
+				direct.Stop();
 
 				Guid aborted = recorder.RegisterProgram(new Url(host.StreamUrl("Nothing.ts")), 0, 0, 0, -1, now, now.AddHours(1), "Test", "aborted");
 				Assert.Equal(RecordingStates.RecordingAborted, WaitFor(recorder, aborted, RecordingStates.RecordingAborted));
@@ -156,7 +165,7 @@ namespace Bon.Tests
 				Assert.Throws<ArgumentException>(() => recorder.RegisterProgram(url, 0, 0, 0, -1, now, now, "Unknown", "x"));
 
 				host.Stop();
-				using (var restarted = new ServiceHost(host.Folder)) {
+				using (var restarted = new ServiceHost(host.Folder, minimumSpaceRequirements: 1L << 50)) {
 					recorder = service.GetRecorder(restarted.RemoteUrl);
 					var states = new Dictionary<Guid, RecordingStates>();
 					foreach (IRegisteredProgram program in recorder) states[program.RegisteredID] = recorder.GetRecordingStatus(program.RegisteredID);
@@ -166,6 +175,9 @@ namespace Bon.Tests
 					Assert.Equal(RecordingStates.Waiting, states[waiting]);
 					recorder.Remove(waiting);
 					Assert.Equal(3, recorder.Count);
+					Guid full = recorder.StartRecord(new Url(restarted.StreamUrl()), 0, 0, 0, "Test", "full");
+					Assert.Equal(RecordingStates.RecordingAborted, WaitFor(recorder, full, RecordingStates.RecordingAborted));
+					Assert.IsType<IOException>(recorder[full].AbortedException);
 				}
 			}
 		}

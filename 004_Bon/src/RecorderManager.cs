@@ -267,6 +267,7 @@ namespace Bon
         case RecordingStates.RecordingFnished:
         case RecordingStates.RecordingStoppedForManual:
         case RecordingStates.RecordingAborted:
+          stops_.Add(program.RegisteredID, new ManualResetEvent(false));
           if (isManual)
           {
             programStates_[program.RegisteredID] = RecordingStates.RecordingForManualStart;
@@ -690,11 +691,11 @@ namespace Bon
       RegisteredProgram program = pair.Key;
       bool isManual = pair.Value;
       Thread.CurrentThread.Name = string.Format("Recording: {0}", program.RegisteredID);
-      ManualResetEvent stop = new ManualResetEvent(false);
+      ManualResetEvent stop = null;
 
       lock (this)
       {
-        stops_.Add(program.RegisteredID, stop);
+        stop = stops_[program.RegisteredID];
       }
 
       try
@@ -722,7 +723,7 @@ namespace Bon
         if (currentSpaces < mininumSpaceRequirements_)
         {
           WriteLog(program, "Recorder out of storage space", filePath, recordingStartTime, endTime, currentSpaces);
-          return;
+          throw new IOException("Recorder out of storage space.");
         }
 
         string folderPath = Path.GetDirectoryName(filePath);
