@@ -112,8 +112,15 @@ namespace Bon
           }
         }
       }
-      catch
+      catch (FileNotFoundException)
       {
+      }
+      catch (DirectoryNotFoundException)
+      {
+      }
+      catch (Exception ex)
+      {
+        Logger.Write(ex);
       }
     }
 
@@ -779,6 +786,10 @@ namespace Bon
               if (distance.TotalMilliseconds > int.MaxValue)
               {
                 timer = int.MaxValue;
+              }
+              else
+              {
+                timer = (int)distance.TotalMilliseconds;
               }
             }
 
