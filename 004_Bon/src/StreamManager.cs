@@ -529,7 +529,12 @@ namespace Bon
       string path = parameter.Key.Request.Url.AbsolutePath;
       string filePath = parameter.Value;
       Remoting.IStreamEndPoint endPoint = new StreamEndPoint(parameter.Key.Request.RemoteEndPoint);
-      Thread.CurrentThread.Name = String.Format("Local web server: {0}", endPoint);
+      try {
+        // A pool thread that has served a request before may already carry a name, which cannot be set again.
+        Thread.CurrentThread.Name = String.Format("Local web server: {0}", endPoint);
+      }
+      catch(InvalidOperationException) {
+      }
       Stream source = null;
       try {
         try {

@@ -74,9 +74,9 @@ namespace Bon
         /// <summary>Gets information about tuner status.</summary>
         public IRemoteTunerStatus GetTunerStatus()
         {
-            // The keys are copied under no lock, so this snapshot can race with AddEndPoint or
-            // RemoveEndPoint on another thread.
-            return new RemoteTunerStatus(tuner_, streamUrls_, new List<IStreamEndPoint>(queues_.Keys).ToArray());
+            // The keys are copied under the lock, so AddEndPoint or RemoveEndPoint on another thread
+            // cannot change them meanwhile.
+            lock (queues_) return new RemoteTunerStatus(tuner_, streamUrls_, new List<IStreamEndPoint>(queues_.Keys).ToArray());
         }
 
         /// <summary>Gets information about programs.</summary>
