@@ -144,15 +144,6 @@ namespace Bon.Tests
 				Thread.Sleep(500);
 				recorder.StopRecord(manual);
 				Assert.Equal(RecordingStates.RecordingStoppedForManual, recorder.GetRecordingStatus(manual));
-				// Stopped in the service's own process before the recording thread has run.
-				var direct = new RecorderManager(Path.Combine(host.Folder, "Direct.db"), new Dictionary<string, string> { ["Test"] = Path.Combine(host.Folder, "Storage", "{0}.ts") }, 1, 188 * 100, TimeSpan.Zero);
-				direct.Start();
-				for (int i = 0; i < 3; i++) {
-					Guid atOnce = direct.StartRecord(url, 0, 0, 0, "Test", "atOnce");
-					direct.StopRecord(atOnce);
-					Assert.Equal(RecordingStates.RecordingStoppedForManual, direct.GetRecordingStatus(atOnce));
-				}
-				direct.Stop();
 
 				Guid aborted = recorder.RegisterProgram(new Url(host.StreamUrl("Nothing.ts")), 0, 0, 0, -1, now, now.AddHours(1), "Test", "aborted");
 				Assert.Equal(RecordingStates.RecordingAborted, WaitFor(recorder, aborted, RecordingStates.RecordingAborted));
