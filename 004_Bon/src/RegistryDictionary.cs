@@ -24,13 +24,16 @@ namespace Bon
 			cultureInfo_ = cultureInfo;
 			try
 			{
-				// An open failure is swallowed; a read-only instance then has a null key and every
-				// member except Dispose throws.
 				key_ = key.OpenSubKey(path, writable_);
 			}
 			catch
 			{
-				// none
+				// A writable instance goes on to create the key below; a read-only one passes on the
+				// real cause of the failure.
+				if (!writable_)
+				{
+					throw;
+				}
 			}
 			// Only a writable instance creates a missing key.
 			if ((key_ == null) && writable_)
