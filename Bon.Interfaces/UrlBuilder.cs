@@ -8,9 +8,9 @@ namespace Bon
 	/// COM-visible wrapper over System.UriBuilder so COM clients can edit URL parts through
 	/// IUrlBuilder and get the result back as an IUrl.
 	/// </summary>
-	[System.Runtime.InteropServices.GuidAttribute("20C3B681-ADD9-4cab-BDD5-D8D1CC45731D")]
-	[System.Runtime.InteropServices.ComDefaultInterface(typeof(IUrlBuilder))]
-	[System.Runtime.InteropServices.ComVisible(true)]
+	[Guid("20C3B681-ADD9-4cab-BDD5-D8D1CC45731D")]
+	[ComDefaultInterface(typeof(IUrlBuilder))]
+	[ComVisible(true)]
 	public sealed class UrlBuilder : System.UriBuilder, IUrlBuilder
 	{
 		public UrlBuilder()
@@ -53,7 +53,7 @@ namespace Bon
 		/// clients use Url.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		[System.Runtime.InteropServices.ComVisible(false)]
+		[ComVisible(false)]
 		public new IUrl Uri {
 			get {
 				return new Url(base.Uri.ToString());

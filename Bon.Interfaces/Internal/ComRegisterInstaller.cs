@@ -27,7 +27,7 @@ namespace Bon.Internal
 		[Guid("00020406-0000-0000-C000-000000000046")]
 		[ComVisible(false)]
 		[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-		interface UCOMICreateITypeLib
+		interface ICreateTypeLib
 		{
 			void CreateTypeInfo();
 			void SetName();
@@ -93,7 +93,7 @@ namespace Bon.Internal
 				string typeLibPath = GetTypeLibPath(assembly);
 				// Converting only builds the type library in memory; SaveAllChanges writes the
 				// file.
-				UCOMICreateITypeLib typeLib = (UCOMICreateITypeLib)converter_.ConvertAssemblyToTypeLib(assembly, typeLibPath, exporterFlags, this);
+				ICreateTypeLib typeLib = (ICreateTypeLib)converter_.ConvertAssemblyToTypeLib(assembly, typeLibPath, exporterFlags, this);
 				typeLib.SaveAllChanges();
 
 				// 型ライブラリ (TLB) ファイルの位置を覚えます。

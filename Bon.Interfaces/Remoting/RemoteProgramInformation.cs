@@ -80,7 +80,7 @@ namespace Bon.Remoting
 			}
 		}
 
-		#region IEpgInformation メンバ
+		#region IRemoteProgramInformation メンバ
 
 		[Category("Program Information")]
 		[Description("Service ID.")]

@@ -221,7 +221,7 @@ namespace Bon.Remoting
 
 			// A 4-byte native buffer that receives the byte count written by the target IStream's
 			// Write.
-			IntPtr pcbRead4 = Marshal.AllocHGlobal(4);
+			IntPtr pcbTargetWritten = Marshal.AllocHGlobal(4);
 			try {
 				while (totalRead < cb) {
 					int read = this.Read(readBuf, 0, (int)Math.Min(readBuf.Length, cb - totalRead));
@@ -231,8 +231,8 @@ namespace Bon.Remoting
 						break;
 					totalRead += read;
 
-					pstm.Write(readBuf, read, pcbRead4);
-					int written = Marshal.ReadInt32(pcbRead4);
+					pstm.Write(readBuf, read, pcbTargetWritten);
+					int written = Marshal.ReadInt32(pcbTargetWritten);
 					// A short write by the target counts as a failed copy, and then pcbRead and
 					// pcbWritten are not written.
 					if (written != read)
@@ -241,7 +241,7 @@ namespace Bon.Remoting
 				}
 			}
 			finally {
-				Marshal.FreeHGlobal(pcbRead4);
+				Marshal.FreeHGlobal(pcbTargetWritten);
 			}
 
 			// Both output pointers must be non-null and point to 8-byte values.
