@@ -38,7 +38,7 @@ namespace Bon
 		/// </summary>
 		public static bool IsTraceTarget(TraceType type)
 		{
-			return Module1.IS_BON_TRACE_TARGET((BonTraceType)type);
+			return BonTrace.IS_BON_TRACE_TARGET((BonTraceType)type);
 		}
 
 		public TunerFactory()

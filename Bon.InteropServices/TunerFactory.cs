@@ -33,12 +33,12 @@ namespace Bon
 								tuningSpaces[i] = new TuningSpaceInformation(spaceNames[i], channels);
 							}
 							definitions.Add(new TunerDefinition(device.TunerName, device.DeviceName, tuningSpaces, type));
-							Module1.BON_TRACE(BonTraceType.Debug, "Tuner device class found: {0} ({1})", type.FullName, file);
+							BonTrace.BON_TRACE(BonTraceType.Debug, "Tuner device class found: {0} ({1})", type.FullName, file);
 						}
 					}
 				}
 				catch (Exception ex) {
-					Module1.BON_TRACE(BonTraceType.Warning, "Cannot load tuner device classes: {0}\r\n{1}", file, ex);
+					BonTrace.BON_TRACE(BonTraceType.Warning, "Cannot load tuner device classes: {0}\r\n{1}", file, ex);
 				}
 			}
 			tunerDefinitions_ = definitions.ToArray();

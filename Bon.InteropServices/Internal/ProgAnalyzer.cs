@@ -293,7 +293,7 @@ namespace Bon.Internal
 			}
 			catch (IndexOutOfRangeException) {
 				// A section whose lengths run past its end is left out.
-				Module1.BON_TRACE(BonTraceType.Debug, "Malformed section: PID=0x{0:X4}, TableID=0x{1:X2}", pid, tableID);
+				BonTrace.BON_TRACE(BonTraceType.Debug, "Malformed section: PID=0x{0:X4}, TableID=0x{1:X2}", pid, tableID);
 			}
 		}
 

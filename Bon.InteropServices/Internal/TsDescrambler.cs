@@ -45,10 +45,10 @@ namespace Bon.Internal
 				if (result == 0)
 					status_ = DescramblingStates.NoError;
 				else
-					Module1.BON_TRACE(BonTraceType.Warning, "Cannot open CAS card: Reader={0}, Result=0x{1:X8}", casCardReader, result);
+					BonTrace.BON_TRACE(BonTraceType.Warning, "Cannot open CAS card: Reader={0}, Result=0x{1:X8}", casCardReader, result);
 			}
 			catch (Exception ex) {
-				Module1.BON_TRACE(BonTraceType.Warning, "Cannot open CAS card reader: Reader={0}\r\n{1}", casCardReader, ex.Message);
+				BonTrace.BON_TRACE(BonTraceType.Warning, "Cannot open CAS card reader: Reader={0}\r\n{1}", casCardReader, ex.Message);
 			}
 		}
 
@@ -94,7 +94,7 @@ namespace Bon.Internal
 					sink.OnCannotDescramble(cannotDescramble_);
 				}
 				catch (Exception ex) {
-					Module1.BON_TRACE(BonTraceType.Warning, "Descramble event failed: {0}", ex.Message);
+					BonTrace.BON_TRACE(BonTraceType.Warning, "Descramble event failed: {0}", ex.Message);
 				}
 			}
 		}

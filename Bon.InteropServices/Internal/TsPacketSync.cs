@@ -145,7 +145,7 @@ namespace Bon.Internal
 					action(sink);
 				}
 				catch (Exception ex) {
-					Module1.BON_TRACE(BonTraceType.Warning, "Packet sync event failed: {0}", ex.Message);
+					BonTrace.BON_TRACE(BonTraceType.Warning, "Packet sync event failed: {0}", ex.Message);
 				}
 			}
 		}

@@ -71,7 +71,7 @@ namespace Bon.Internal
 				}
 			}
 			catch (Exception ex) {
-				Module1.BON_TRACE(BonTraceType.Error, "Tuner reader stopped: {0}{1}\r\n{2}", device_.TunerName, deviceID_, ex);
+				BonTrace.BON_TRACE(BonTraceType.Error, "Tuner reader stopped: {0}{1}\r\n{2}", device_.TunerName, deviceID_, ex);
 			}
 		}
 

@@ -14,7 +14,7 @@ namespace Bon
 	/// <summary>
 	/// Engine-wide helpers: the trace filter and the trace output through TunerFactory's callback.
 	/// </summary>
-	internal static class Module1
+	internal static class BonTrace
 	{
 #if DEBUG
 		private const BonTraceType traceTargets_ = BonTraceType.Debug | BonTraceType.Information | BonTraceType.Warning | BonTraceType.Error;
