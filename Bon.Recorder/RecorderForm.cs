@@ -284,19 +284,19 @@ namespace Bon
 		/// </summary>
 		private void UpdateList()
 		{
-			List<ListViewItem> sorter = new List<ListViewItem>();
+			List<ListViewItem> items = new List<ListViewItem>();
 			foreach (IRegisteredProgram regProgram in selectedTag_.Recorder)
 			{
 				// A program whose status or fields cannot be read is silently left out of the list
 				// instead of failing the whole refresh.
 				try
 				{
-					RecordingStates states = selectedTag_.Recorder.GetRecordingStatus(regProgram.RegisteredID);
+					RecordingStates state = selectedTag_.Recorder.GetRecordingStatus(regProgram.RegisteredID);
 					ListViewItem item = new ListViewItem();
 					// An unlisted state leaves the item with empty text and no icon; the
 					// ImageIndex values must match the key order set on imageList in
 					// InitializeComponent.
-					switch (states)
+					switch (state)
 					{
 						case RecordingStates.Waiting:
 							item.Text = "Waiting";
@@ -337,7 +337,7 @@ namespace Bon
 					// Each row keeps its IRegisteredProgram in Tag; the sort and all context menu
 					// handlers cast Tag back to that type.
 					item.Tag = regProgram;
-					sorter.Add(item);
+					items.Add(item);
 				}
 				catch
 				{
@@ -345,7 +345,7 @@ namespace Bon
 			}
 			// The comparer reverses DateTime order, so the newest start time comes first;
 			// List.Sort is unstable, so entries with equal start times may appear in any order.
-			sorter.Sort((x, y) => comparer_.Compare(((IRegisteredProgram)x.Tag).StartTime,
+			items.Sort((x, y) => comparer_.Compare(((IRegisteredProgram)x.Tag).StartTime,
 				((IRegisteredProgram)y.Tag).StartTime));
 
 			// EndUpdate sits in finally so the list is never left frozen if adding items throws.
@@ -353,7 +353,7 @@ namespace Bon
 			try
 			{
 				listView.Items.Clear();
-				foreach (ListViewItem item in sorter)
+				foreach (ListViewItem item in items)
 				{
 					listView.Items.Add(item);
 				}
@@ -406,8 +406,8 @@ namespace Bon
 			{
 				// The status is fetched again here rather than taken from the row text, because
 				// the row may be older than the recorder state.
-				RecordingStates states = selectedTag_.Recorder.GetRecordingStatus(program.RegisteredID);
-				switch (states)
+				RecordingStates state = selectedTag_.Recorder.GetRecordingStatus(program.RegisteredID);
+				switch (state)
 				{
 					case RecordingStates.Waiting:
 						manualStartToolStripMenuItem.Enabled = true;
