@@ -60,8 +60,8 @@ namespace Bon
 			XmlElement node = document_.CreateElement(nodeName_);
 			if (!String.IsNullOrEmpty(value.Value))
 			{
-				XmlText node2 = document_.CreateTextNode(value.Value);
-				node.AppendChild(node2);
+				XmlText text = document_.CreateTextNode(value.Value);
+				node.AppendChild(text);
 			}
 			node.SetAttribute("name", value.Name);
 			foreach (KeyValuePair<string, string> attribute in value.GetAttributes())

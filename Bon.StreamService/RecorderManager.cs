@@ -17,7 +17,7 @@ namespace Bon
     private static readonly TimeSpan infinite_ = new TimeSpan(0, 0, 0, 0, -1);
     private readonly string dataBasePath_;
     private readonly IDictionary<string, string> storagePaths_;
-    private readonly long mininumSpaceRequirements_;
+    private readonly long minimumSpaceRequirements_;
     private readonly int bufferSize_;
     private readonly TimeSpan extraTimeSpan_;
     private Timer timer_;
@@ -28,11 +28,11 @@ namespace Bon
     private readonly SortedList<DateTime, List<RegisteredProgram>> programQueue_ = new SortedList<DateTime, List<RegisteredProgram>>();
     private readonly Dictionary<Guid, ManualResetEvent> stops_ = new Dictionary<Guid, ManualResetEvent>();
 
-    public RecorderManager(string dataBasePath, IDictionary<string, string> storagePaths, long mininumSpaceRequirements, int bufferSize, TimeSpan extraTimeSpan)
+    public RecorderManager(string dataBasePath, IDictionary<string, string> storagePaths, long minimumSpaceRequirements, int bufferSize, TimeSpan extraTimeSpan)
     {
       dataBasePath_ = dataBasePath;
       storagePaths_ = storagePaths;
-      mininumSpaceRequirements_ = mininumSpaceRequirements;
+      minimumSpaceRequirements_ = minimumSpaceRequirements;
       bufferSize_ = bufferSize;
       extraTimeSpan_ = extraTimeSpan;
 
@@ -190,9 +190,7 @@ namespace Bon
             pairs.Add(new RegisteredProgramPair(program, programStates_[program.RegisteredID]));
           }
 
-          RegisteredProgramPair[] pairsArray = pairs.ToArray();
-
-          formatter_.Serialize(stream, pairsArray);
+          formatter_.Serialize(stream, pairs.ToArray());
           stream.Close();
         }
 
@@ -348,7 +346,7 @@ namespace Bon
     {
       get
       {
-        return mininumSpaceRequirements_;
+        return minimumSpaceRequirements_;
       }
     }
 
@@ -444,7 +442,7 @@ namespace Bon
         program.TuningSpace, program.Channel, program.ServiceID,
         program.ProgramID,
         currentSpaces,
-        mininumSpaceRequirements_);
+        minimumSpaceRequirements_);
     }
 
     public Guid RegisterProgram(IUrl tunerStreamUrl, int tuningSpace, int channel, int serviceID, int programID, DateTime startTime, DateTime endTime, string storageID, string fileName)
@@ -727,7 +725,7 @@ namespace Bon
         }
 
         long currentSpaces = GetCurrentSpaces(program.StorageID);
-        if (currentSpaces < mininumSpaceRequirements_)
+        if (currentSpaces < minimumSpaceRequirements_)
         {
           WriteLog(program, "Recorder out of storage space", filePath, recordingStartTime, endTime, currentSpaces);
           throw new IOException("Recorder out of storage space.");
@@ -767,7 +765,7 @@ namespace Bon
           bool isTimedout = false;
           for (; ; )
           {
-            int timer = -1;
+            int waitTimeout = -1;
             if (!isManual)
             {
               lock (program)
@@ -785,11 +783,11 @@ namespace Bon
               TimeSpan distance = endTime - now;
               if (distance.TotalMilliseconds > int.MaxValue)
               {
-                timer = int.MaxValue;
+                waitTimeout = int.MaxValue;
               }
               else
               {
-                timer = (int)distance.TotalMilliseconds;
+                waitTimeout = (int)distance.TotalMilliseconds;
               }
             }
 
@@ -797,7 +795,7 @@ namespace Bon
             int readBytes = 0;
             try
             {
-              int index = WaitHandle.WaitAny(new WaitHandle[] { abort_, stop, result.AsyncWaitHandle }, timer);
+              int index = WaitHandle.WaitAny(new WaitHandle[] { abort_, stop, result.AsyncWaitHandle }, waitTimeout);
               if (index == WaitHandle.WaitTimeout)
               {
                 continue;
@@ -826,7 +824,7 @@ namespace Bon
             file.Write(buffer, 0, readBytes);
 
             currentSpaces = GetCurrentSpaces(program.StorageID);
-            if (currentSpaces < mininumSpaceRequirements_)
+            if (currentSpaces < minimumSpaceRequirements_)
             {
               break;
             }

@@ -258,7 +258,7 @@ namespace Bon
 		[EditorBrowsable(EditorBrowsableState.Advanced)]
 		public void CopyTo(KeyValuePair<string, string>[] array, int arrayIndex)
 		{
-			int sourceIndex = arrayIndex;
+			int index = arrayIndex;
 			foreach (string valueName in key_.GetValueNames())
 			{
 				object rawValue = key_.GetValue(valueName);
@@ -267,7 +267,7 @@ namespace Bon
 					string value = Convert.ToString(rawValue, cultureInfo_);
 					// Values that read back null are skipped, so fewer items than Count may be
 					// written.
-					array[sourceIndex++] = new KeyValuePair<string, string>(valueName, value);
+					array[index++] = new KeyValuePair<string, string>(valueName, value);
 				}
 			}
 		}

@@ -55,7 +55,6 @@ namespace Bon
       TimeSpan extraTimeSpan = StreamServiceRegistryAccessor.GetDefaultExtraTimeSpan();
       Dictionary<string,string> storagePaths = new Dictionary<string,string>();
       Dictionary<string,string> defaultPlayers = new Dictionary<string,string>(StreamServiceRegistryAccessor.GetDefaultDefaultPlayers());
-      bool firewallScopeIsFree = false;
       try {
         using(StreamServiceRegistryAccessor registry = new StreamServiceRegistryAccessor(false, CultureInfo.InvariantCulture)) {
           streamPort = registry.StreamPort;
@@ -72,8 +71,7 @@ namespace Bon
           databasePath = registry.DatabasePath;
           extraTimeSpan = registry.ExtraTimeSpan;
           if(registry.EnableAutoFirewallManagement) {
-            firewallScopeIsFree = registry.FirewallScopeIsFree;
-            firewall_ = new FirewallManager(StreamService.ServiceName, firewallScopeIsFree);
+            firewall_ = new FirewallManager(StreamService.ServiceName, registry.FirewallScopeIsFree);
           }
           using(RegistryDictionary storages = registry.StoragePaths) {
             foreach(KeyValuePair<string,string> kv in storages) {
@@ -91,12 +89,10 @@ namespace Bon
         Logger.Write(ex);
       }
       if(!streamBasePath_.StartsWith("/")) {
-        string format = "StreamBasePath is not start with \"/\": StreamBasePath=\"{0}\"";
-        throw new BonException(format, new object[1] { streamBasePath_ });
+        throw new BonException("StreamBasePath is not start with \"/\": StreamBasePath=\"{0}\"", streamBasePath_);
       }
       if(!remoteBasePath.StartsWith("/")) {
-        string format = "RemoteBasePath is not start with \"/\": RemoteBasePath=\"{0}\"";
-        throw new BonException(format, new object[1] { remoteBasePath });
+        throw new BonException("RemoteBasePath is not start with \"/\": RemoteBasePath=\"{0}\"", remoteBasePath);
       }
       { //Init External Addresses
         List<string> externalAddresses = new List<string>();
@@ -179,8 +175,7 @@ namespace Bon
       recorderManager_ =  new RecorderManager(databasePath, storagePaths, minimumSpaceRequirements, bufferSize, extraTimeSpan);
       {
         string remotingUri = String.Format("{0}/{1}", remoteBasePath, RemoteStreamService.RecorderUri);
-        RecorderManager recorder = recorderManager_;
-        RemotingServices.Marshal(recorder, remotingUri.TrimStart('/'), typeof(Remoting.IRemoteRecorder));
+        RemotingServices.Marshal(recorderManager_, remotingUri.TrimStart('/'), typeof(Remoting.IRemoteRecorder));
         info.AppendFormat("\r\nRecorder path: {0} ({1}, Count={2})\r\n", remotingUri, (enableRecorder_) ? "Enable" : "Disable", recorderManager_.Count);
         if(enableLocalWebServer_) {
           info.AppendFormat("\r\nEnable local web server: {0}\r\n", localWebServerRootPath_);
@@ -190,7 +185,7 @@ namespace Bon
       if(firewall_ != null) {
         firewall_.Commit();
       }
-      Logger.Write("{0}\r\n{1}", new object[2] { GetType().Assembly.FullName, info.ToString() });
+      Logger.Write("{0}\r\n{1}", GetType().Assembly.FullName, info.ToString());
     }
 
     public void Dispose()
@@ -568,11 +563,11 @@ namespace Bon
             else {
               byte[] buff = new byte[1024 * 1024];
               for(;;) {
-                int readed = source.Read(buff, 0, buff.Length);
-                if(readed == 0) {
+                int read = source.Read(buff, 0, buff.Length);
+                if(read == 0) {
                   break;
                 }
-                output.Write(buff, 0, readed);
+                output.Write(buff, 0, read);
               }
             }
             output.Close();

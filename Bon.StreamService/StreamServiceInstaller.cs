@@ -92,13 +92,13 @@ namespace Bon
 
 				// Writable accessor with invariant culture, so the stored defaults do not depend
 				// on the installing user's locale.
-				using (StreamServiceRegistryAccessor diepAccessor = new StreamServiceRegistryAccessor(true, CultureInfo.InvariantCulture))
+				using (StreamServiceRegistryAccessor registry = new StreamServiceRegistryAccessor(true, CultureInfo.InvariantCulture))
 				{
-					diepAccessor.ResetLocalWebServerRootPath();
-					diepAccessor.ResetDatabasePath();
-					diepAccessor.ResetExtraTimeSpan();
-					diepAccessor.ResetStoragePaths();
-					diepAccessor.ResetDefaultPlayers();
+					registry.ResetLocalWebServerRootPath();
+					registry.ResetDatabasePath();
+					registry.ResetExtraTimeSpan();
+					registry.ResetStoragePaths();
+					registry.ResetDefaultPlayers();
 				}
 			}
 			catch (Exception e)
