@@ -10,7 +10,7 @@ namespace Bon.Internal
 		/// <summary>
 		/// Size of one queue unit: the most that one read of the device delivers.
 		/// </summary>
-		internal const int UnitSize = 188 * 348;
+		internal const int UnitSize = TsPacketSync.PacketSize * 348;
 		private const int MaxPooledBuffers = 64;
 
 		private readonly Stack<TsData> pool_ = new Stack<TsData>();

@@ -36,7 +36,7 @@ namespace Bon.Internal
 		/// </summary>
 		private sealed class SectionBuffer
 		{
-			internal byte[] Data = new byte[4096 + 188];
+			internal byte[] Data = new byte[4096 + TsPacketSync.PacketSize];
 			internal int Length;
 			internal bool Active;
 		}
