@@ -9,9 +9,9 @@ namespace Bon
 	/// </summary>
 	[DesignTimeVisible(false)]
 	[RunInstaller(true)]
-	public sealed  class BonDriverInstaller : Installer
+	public sealed class BonDriverInstaller : Installer
 	{
-		public  BonDriverInstaller()
+		public BonDriverInstaller()
 		{
 			bool succeeded = false;
 			try
